@@ -1,0 +1,93 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+
+namespace uicomp
+{
+    /// <summary>
+    /// Check box drawn over the base rendering with a DPI-scaled box, a blue border while hovered,
+    /// and a check image or a square for the indeterminate state.
+    /// </summary>
+    public class Win8CheckBox : CheckBox
+    {
+        float dpiX;
+        float dpiY;
+        private const int DPI_NORMAL = 96;
+        bool hover = false;
+
+        public Win8CheckBox() : base()
+        {
+            // CreateGraphics forces the window handle to exist. The DPI ratio is read once and
+            // kept for the control's life: 144 DPI gives 1.5.
+            Graphics g = this.CreateGraphics();
+
+            this.dpiX = ((float)g.DpiX) / ((float)DPI_NORMAL);
+            this.dpiY = ((float)g.DpiY) / ((float)DPI_NORMAL);
+        }
+
+        protected override void OnPaint(PaintEventArgs pevent)
+        {
+            base.OnPaint(pevent);
+
+            Graphics g = pevent.Graphics;
+
+            // Blanks the 14x22 scaled area the base glyph occupies before the custom box is drawn.
+            g.FillRectangle(Brushes.White, 0, 0, 14 * dpiX, 22 * dpiY);
+
+            if (!hover)
+            {
+                g.DrawRectangle(new Pen(SystemBrushes.ControlDark), 0, 1 * dpiY, 12 * dpiX, 12 * dpiY);
+            }
+            else
+            {
+                g.DrawRectangle(new Pen(Brushes.SkyBlue), 0, 1 * dpiY, 12 * dpiX, 12 * dpiY);
+            }
+
+            if (this.CheckState == CheckState.Checked)
+            {
+                g.DrawImage(usblonstp.Properties.Resources.check, 1 * dpiX, 2 * dpiY);
+            }
+            else if (this.CheckState == CheckState.Indeterminate)
+            {
+                // Indeterminate shows a 5x5 black square inside the 12x12 box.
+                g.FillRectangle(Brushes.Black, 4 * dpiX, 5 * dpiY, 5 * dpiX, 5 * dpiY);
+            }
+        }
+
+        protected override void OnMouseMove(MouseEventArgs mevent)
+        {
+            base.OnMouseMove(mevent);
+
+            this.hover = true;
+            // Only the 13x13 box area is repainted on each hover or state change.
+            this.Invalidate(new Region(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY)))));
+        }
+
+        protected override void OnMouseLeave(EventArgs eventargs)
+        {
+            base.OnMouseLeave(eventargs);
+            this.hover = false;
+            this.Invalidate(new Region(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY)))));
+        }
+
+        protected override void OnMouseEnter(EventArgs eventargs)
+        {
+            base.OnMouseEnter(eventargs);
+            this.hover = true;
+            this.Invalidate(new Region(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY)))));
+        }
+
+        protected override void OnCheckedChanged(EventArgs e)
+        {
+            base.OnCheckedChanged(e);
+
+            this.Invalidate(new Region(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY)))));
+        }
+
+        protected override void OnCheckStateChanged(EventArgs e)
+        {
+            base.OnCheckStateChanged(e);
+            this.Invalidate(new Region(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY)))));
+        }
+    }
+}
