@@ -130,7 +130,7 @@ namespace usblondetect
 
         private void CreateHintFile()
         {
-            StringBuilder the_ALLUSERSPROFILE = new StringBuilder();
+            StringBuilder the_ALLUSERSPROFILE = new StringBuilder(1000);
             ExpandEnvironmentStrings("%ALLUSERSPROFILE%", the_ALLUSERSPROFILE, 1000);
             File.Create(the_ALLUSERSPROFILE.ToString() + "\\USBLogon\\logoff").Close(); ;
         }
@@ -139,7 +139,7 @@ namespace usblondetect
         {
             if (!isDriveFound())
             {
-                StringBuilder the_ALLUSERSPROFILE = new StringBuilder();
+                StringBuilder the_ALLUSERSPROFILE = new StringBuilder(1000);
                 ExpandEnvironmentStrings("%ALLUSERSPROFILE%", the_ALLUSERSPROFILE, 1000);
                 string settingsPath = the_ALLUSERSPROFILE.ToString() + "\\USBLogon\\settings.dat";
 

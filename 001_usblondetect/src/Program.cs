@@ -17,7 +17,7 @@ namespace usblondetect
         [STAThread]
         static void Main(string[] args)
         {
-            StringBuilder the_ALLUSERSPROFILE = new StringBuilder();
+            StringBuilder the_ALLUSERSPROFILE = new StringBuilder(1000);
             ExpandEnvironmentStrings("%ALLUSERSPROFILE%", the_ALLUSERSPROFILE, 1000);
 
             string settingsPath = the_ALLUSERSPROFILE.ToString() + "\\USBLogon\\settings.dat";
