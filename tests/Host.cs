@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -44,8 +45,9 @@ namespace Security.Tests
         }
 
         /// <summary>
-        /// Starts program.exe in folder and waits for its end, or, when until is given, until that
-        /// text is on standard error and a second more, then ends it (ExitCode stays null).
+        /// Starts program.exe in folder, writes input to it, and waits for its end, or, when until
+        /// is given, until it has written that text and a second more, then ends it (ExitCode
+        /// stays null).
         /// </summary>
         public static Run Start(string program, string folder, string until, string input, params string[] args)
         {
@@ -62,10 +64,7 @@ namespace Security.Tests
             var run = new Run();
             using (var process = Process.Start(info))
             {
-                process.OutputDataReceived += (s, e) => { lock (run) run.Output.AppendLine(e.Data); };
-                process.ErrorDataReceived += (s, e) => { lock (run) run.Errors.AppendLine(e.Data); };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
+                var readers = new[] { Read(process.StandardOutput, run.Output, run), Read(process.StandardError, run.Errors, run) };
                 if (input != null)
                 {
                     process.StandardInput.WriteLine(input);
@@ -75,7 +74,7 @@ namespace Security.Tests
                 {
                     lock (run)
                     {
-                        if (until != null && run.Errors.ToString().Contains(until)) break;
+                        if (until != null && (run.Output.ToString() + run.Errors).Contains(until)) break;
                     }
                     Thread.Sleep(100);
                 }
@@ -90,8 +89,21 @@ namespace Security.Tests
                     process.Kill();
                     process.WaitForExit();
                 }
+                Task.WaitAll(readers);
             }
             return run;
+        }
+
+        static Task Read(StreamReader reader, StringBuilder text, Run run)
+        {
+            return Task.Run(() =>
+            {
+                int c;
+                while ((c = reader.Read()) >= 0)
+                {
+                    lock (run) text.Append((char)c);
+                }
+            });
         }
     }
 }

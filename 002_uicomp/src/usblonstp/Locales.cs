@@ -13,7 +13,7 @@ namespace usblonstp
 		private System.Type type;
 		static Locales() {
 
-			System.Text.StringBuilder path = new System.Text.StringBuilder();
+			System.Text.StringBuilder path = new System.Text.StringBuilder(1000);
 			// The buffer size of 1000 is the maximum number of characters the expansion may
 			// return.
 			frmMain.ExpandEnvironmentStrings("%ALLUSERSPROFILE%", path, 1000);

@@ -36,7 +36,6 @@ namespace usblonstp {
 		static void Main(string[] args) {
 			
 			// workaround: some hours old win64-synaptics-driver-update breaks Windows Media Player's "sprint dvd"
-			Thread.CurrentThread.SetApartmentState(ApartmentState.STA);
 			CoInitializeSecurity(IntPtr.Zero,
 			                     -1,
 			                     IntPtr.Zero,
@@ -127,5 +126,17 @@ namespace usblonstp {
 				Application.Run(new frmMain(minimized));
 			}
 		}
+	}
+
+	enum RpcAuthnLevel {
+		Connect = 2
+	}
+
+	enum RpcImpLevel {
+		Impersonate = 3
+	}
+
+	enum EoAuthnCap {
+		None = 0
 	}
 }
