@@ -7,7 +7,7 @@ namespace usblonstp
 		/// <summary>
 		/// The first entry is the fallback language.
 		/// </summary>
-		private static readonly string[] VALID_LOCALES = {"en", "de"};
+		internal static readonly string[] VALID_LOCALES = {"en", "de"};
 		private static string locale;
 		
 		private System.Type type;
