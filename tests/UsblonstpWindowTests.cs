@@ -58,8 +58,8 @@ namespace Security.Tests
             public void Press(int x) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, 10, 0)); }
             public void Release(int x) { OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x, 10, 0)); }
             public void Drag() { OnMouseMove(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)); }
-            public void Click(int x) { Press(x); Release(x); }
-            public void DoubleClick() { OnDoubleClick(EventArgs.Empty); }
+            public void PressAndRelease(int x) { Press(x); Release(x); }
+            public void DoubleClickAt(int x, int y) { Cursor.Position = PointToScreen(new Point(x, y)); OnDoubleClick(EventArgs.Empty); }
         }
 
         [Fact]
@@ -72,17 +72,17 @@ namespace Security.Tests
             bool closed = false;
             form.FormClosed += (s, e) => closed = true;
 
-            form.Click(strip + 40);
+            form.PressAndRelease(strip + 40);
             Assert.Equal(FormWindowState.Maximized, form.WindowState);
-            form.Click(strip + 40);
+            form.PressAndRelease(strip + 40);
             Assert.Equal(FormWindowState.Normal, form.WindowState);
             form.Press(strip + 80);
             form.Release(strip + 40);
             Assert.Equal(FormWindowState.Normal, form.WindowState);
             Assert.False(closed);
-            form.Click(strip + 10);
+            form.PressAndRelease(strip + 10);
             Assert.Equal(FormWindowState.Minimized, form.WindowState);
-            form.Click(strip + 80);
+            form.PressAndRelease(strip + 80);
             Assert.True(closed);
         }
 
@@ -97,11 +97,9 @@ namespace Security.Tests
             expected.Offset(-20, -10);
             Assert.Equal(expected, form.Location);
 
-            Cursor.Position = form.PointToScreen(new Point(20, 10));
-            form.DoubleClick();
+            form.DoubleClickAt(20, 10);
             Assert.Equal(FormWindowState.Maximized, form.WindowState);
-            Cursor.Position = form.PointToScreen(new Point(20, 40));
-            form.DoubleClick();
+            form.DoubleClickAt(20, 40);
             Assert.Equal(FormWindowState.Maximized, form.WindowState);
         }
 
