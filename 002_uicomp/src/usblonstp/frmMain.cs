@@ -35,8 +35,9 @@ namespace usblonstp {
 
 			// The second line of settings.dat is the removal action: 0 none, 1 to 6 in cbAction's order.
 			cbAction.SelectedIndex = 0;
-			if (File.Exists(UsbLogonFolder() + "\\settings.dat")) {
-				string[] lines = File.ReadAllLines(UsbLogonFolder() + "\\settings.dat");
+			string settingsPath = UsbLogonFolder() + "\\settings.dat";
+			if (File.Exists(settingsPath)) {
+				string[] lines = File.ReadAllLines(settingsPath);
 				firstSettingsLine = lines[0];
 				int action = Int32.Parse(lines[1]);
 				chkRemoval.Checked = action > 0;
@@ -101,10 +102,11 @@ namespace usblonstp {
 		/// then shows the texts in the chosen language.
 		/// </summary>
 		private void btnSave_Click(object sender, EventArgs e) {
-			Directory.CreateDirectory(UsbLogonFolder());
+			string folder = UsbLogonFolder();
+			Directory.CreateDirectory(folder);
 			int action = chkRemoval.Checked ? cbAction.SelectedIndex + 1 : 0;
-			File.WriteAllLines(UsbLogonFolder() + "\\settings.dat", new[] { firstSettingsLine, action.ToString() });
-			File.WriteAllText(UsbLogonFolder() + "\\language.dat", (string)cbLanguage.SelectedItem);
+			File.WriteAllLines(folder + "\\settings.dat", new[] { firstSettingsLine, action.ToString() });
+			File.WriteAllText(folder + "\\language.dat", (string)cbLanguage.SelectedItem);
 			Locales.Locale = (string)cbLanguage.SelectedItem;
 			ShowTexts();
 		}
