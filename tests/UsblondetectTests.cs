@@ -137,7 +137,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void KeyCheckFindsNoKeyHereAndWaitsOnLockedFiles()
+        public void KeyCheckFindsNoKeyHereAndWaitsOnlyOnLockedFiles()
         {
             string file = Path.Combine(Host.NewFolder(), "USBLOGON");
             File.WriteAllText(file, Environment.UserName + "|||");
@@ -147,7 +147,7 @@ namespace Security.Tests
             {
                 Assert.True(Form1.IsFileLocked(new FileInfo(file)));
             }
-            Assert.True(Form1.IsFileLocked(new FileInfo(file + "2")));
+            Assert.False(Form1.IsFileLocked(new FileInfo(file + "2")));
             Assert.False(Form1.isDriveFound());
         }
     }

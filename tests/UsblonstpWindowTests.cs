@@ -55,7 +55,7 @@ namespace Security.Tests
 
         class TitleStrip : uicomp.Win8Form
         {
-            public void Press(int x) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, 10, 0)); }
+            public void Press(int x, int y = 10) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
             public void Release(int x) { OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x, 10, 0)); }
             public void Drag() { OnMouseMove(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)); }
             public void PressAndRelease(int x) { Press(x); Release(x); }
@@ -90,11 +90,21 @@ namespace Security.Tests
         public void TitleStripDragsTheWindowAndItsDoubleClickMaximizes()
         {
             var form = new TitleStrip();
+            int pressed = 0;
+            form.MouseDown += (s, e) => pressed++;
 
             form.Press(20);
             form.Drag();
             Point expected = Control.MousePosition;
             expected.Offset(-20, -10);
+            Assert.Equal(expected, form.Location);
+            Assert.Equal(1, pressed);
+
+            // A press below the strip, after the drag has ended, moves nothing.
+            form.Release(20);
+            Cursor.Position = new Point(Cursor.Position.X + 50, Cursor.Position.Y + 50);
+            form.Press(20, 100);
+            form.Drag();
             Assert.Equal(expected, form.Location);
 
             form.DoubleClickAt(20, 10);

@@ -115,8 +115,8 @@ namespace usblondetect
                 //the file is unavailable because it is:
                 //still being written to
                 //or being processed by another thread
-                //or does not exist (has already been processed)
-                return true;
+                //a file that does not exist (the stick is gone) is not locked
+                return file.Exists;
             }
             finally
             {

@@ -15,6 +15,9 @@ namespace uicomp
         private const int DPI_NORMAL = 96;
         bool hover = false;
 
+        // Each read of a resource property loads a new bitmap, so the check image is read once.
+        static readonly Bitmap check = usblonstp.Properties.Resources.check;
+
         public Win8CheckBox() : base()
         {
             // CreateGraphics forces the window handle to exist. The DPI ratio is read once and
@@ -23,6 +26,7 @@ namespace uicomp
 
             this.dpiX = ((float)g.DpiX) / ((float)DPI_NORMAL);
             this.dpiY = ((float)g.DpiY) / ((float)DPI_NORMAL);
+            g.Dispose();
         }
 
         protected override void OnPaint(PaintEventArgs pevent)
@@ -36,16 +40,16 @@ namespace uicomp
 
             if (!hover)
             {
-                g.DrawRectangle(new Pen(SystemBrushes.ControlDark), 0, 1 * dpiY, 12 * dpiX, 12 * dpiY);
+                g.DrawRectangle(SystemPens.ControlDark, 0, 1 * dpiY, 12 * dpiX, 12 * dpiY);
             }
             else
             {
-                g.DrawRectangle(new Pen(Brushes.SkyBlue), 0, 1 * dpiY, 12 * dpiX, 12 * dpiY);
+                g.DrawRectangle(Pens.SkyBlue, 0, 1 * dpiY, 12 * dpiX, 12 * dpiY);
             }
 
             if (this.CheckState == CheckState.Checked)
             {
-                g.DrawImage(usblonstp.Properties.Resources.check, 1 * dpiX, 2 * dpiY);
+                g.DrawImage(check, 1 * dpiX, 2 * dpiY);
             }
             else if (this.CheckState == CheckState.Indeterminate)
             {
@@ -59,35 +63,36 @@ namespace uicomp
             base.OnMouseMove(mevent);
 
             this.hover = true;
-            // Only the 13x13 box area is repainted on each hover or state change.
-            this.Invalidate(new Region(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY)))));
+            // Only the box area is repainted on each hover or state change. A hover repaint is 14
+            // high, as the border, drawn from 1 px down, ends on row 13.
+            this.Invalidate(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(14 * dpiY))));
         }
 
         protected override void OnMouseLeave(EventArgs eventargs)
         {
             base.OnMouseLeave(eventargs);
             this.hover = false;
-            this.Invalidate(new Region(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY)))));
+            this.Invalidate(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(14 * dpiY))));
         }
 
         protected override void OnMouseEnter(EventArgs eventargs)
         {
             base.OnMouseEnter(eventargs);
             this.hover = true;
-            this.Invalidate(new Region(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY)))));
+            this.Invalidate(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(14 * dpiY))));
         }
 
         protected override void OnCheckedChanged(EventArgs e)
         {
             base.OnCheckedChanged(e);
 
-            this.Invalidate(new Region(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY)))));
+            this.Invalidate(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY))));
         }
 
         protected override void OnCheckStateChanged(EventArgs e)
         {
             base.OnCheckStateChanged(e);
-            this.Invalidate(new Region(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY)))));
+            this.Invalidate(new Rectangle(0, 0, ((int)(13 * dpiX)), ((int)(13 * dpiY))));
         }
     }
 }

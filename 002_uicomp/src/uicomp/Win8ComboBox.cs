@@ -19,6 +19,11 @@ namespace uicomp
         bool drophover = false;
         bool dropdown = false;
 
+        // Each read of a resource property loads a new bitmap, so the arrow images are read once.
+        static readonly Bitmap cba = usblonstp.Properties.Resources.cba;
+        static readonly Bitmap cbhover = usblonstp.Properties.Resources.cbhover;
+        static readonly Bitmap cbpressed = usblonstp.Properties.Resources.cbpressed;
+
         public Win8ComboBox()
             : base()
         {
@@ -28,6 +33,7 @@ namespace uicomp
 
             this.dpiX = ((float)g.DpiX) / ((float)DPI_NORMAL);
             this.dpiY = ((float)g.DpiY) / ((float)DPI_NORMAL);
+            g.Dispose();
         }
 
         protected override void WndProc(ref Message m)
@@ -46,31 +52,33 @@ namespace uicomp
                 {
                     if (!this.hover)
                     {
-                        g.DrawRectangle(new Pen(SystemBrushes.ControlDark), 0, 0, this.Width - 1, this.Height - 1);
+                        g.DrawRectangle(SystemPens.ControlDark, 0, 0, this.Width - 1, this.Height - 1);
                     }
                     else
                     {
-                        g.DrawRectangle(new Pen(Brushes.SkyBlue), 0, 0, this.Width - 1, this.Height - 1);
+                        g.DrawRectangle(Pens.SkyBlue, 0, 0, this.Width - 1, this.Height - 1);
                     }
 
                     if (!this.drophover)
                     {
                         // The idle arrow sits 1 px in from the right and top edges. The hover and
                         // pressed images sit flush with the top-right corner.
-                        g.DrawImage(usblonstp.Properties.Resources.cba, this.Width - (usblonstp.Properties.Resources.cba.Width + 1) * dpiX, 1 * dpiY);
+                        g.DrawImage(cba, this.Width - (cba.Width + 1) * dpiX, 1 * dpiY);
                     }
                     else
                     {
                         if (!this.dropdown)
                         {
-                            g.DrawImage(usblonstp.Properties.Resources.cbhover, (this.Width) - usblonstp.Properties.Resources.cbhover.Width * dpiX, 0);
+                            g.DrawImage(cbhover, (this.Width) - cbhover.Width * dpiX, 0);
                         }
                         else
                         {
-                            g.DrawImage(usblonstp.Properties.Resources.cbpressed, (this.Width) - usblonstp.Properties.Resources.cbpressed.Width * dpiX, 0);
+                            g.DrawImage(cbpressed, (this.Width) - cbpressed.Width * dpiX, 0);
                         }
                     }
                 }
+
+                g.Dispose();
             }
         }
 
@@ -80,7 +88,7 @@ namespace uicomp
 
             // The arrow zone is the cbhover image width, scaled, measured from the right edge.
             // OnMouseDown uses the same test, so hover and press always agree.
-            if (e.X >= this.Width - usblonstp.Properties.Resources.cbhover.Width * dpiX)
+            if (e.X >= this.Width - cbhover.Width * dpiX)
             {
                 this.drophover = true;
             }
@@ -94,15 +102,16 @@ namespace uicomp
         {
             base.OnMouseUp(e);
 
-            // Release or leave clears every flag, so the pressed image never outlasts the click.
-            this.hover = this.drophover = this.dropdown = false;
+            // Release clears the arrow flags, so the pressed image never outlasts the click. Hover
+            // stays until the pointer leaves.
+            this.drophover = this.dropdown = false;
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
 
-            if (e.X >= this.Width - usblonstp.Properties.Resources.cbhover.Width * dpiX)
+            if (e.X >= this.Width - cbhover.Width * dpiX)
             {
                 this.dropdown = true;
             }

@@ -56,6 +56,24 @@ namespace uicomp
         /// </summary>
         static Bitmap shield_bm = null;
 
+        // Each read of a resource property loads a new bitmap, so the title strip images are read
+        // once.
+        static readonly Bitmap acontrols = usblonstp.Properties.Resources.acontrols;
+        static readonly Bitmap acontrolsmini = usblonstp.Properties.Resources.acontrolsmini;
+        static readonly Bitmap acontrolmaxi = usblonstp.Properties.Resources.acontrolmaxi;
+        static readonly Bitmap anormal = usblonstp.Properties.Resources.anormal;
+        static readonly Bitmap icontrols = usblonstp.Properties.Resources.icontrols;
+        static readonly Bitmap icontrolsmini = usblonstp.Properties.Resources.icontrolsmini;
+        static readonly Bitmap icontrolsmaxi = usblonstp.Properties.Resources.icontrolsmaxi;
+        static readonly Bitmap minhover = usblonstp.Properties.Resources.minhover;
+        static readonly Bitmap minactive = usblonstp.Properties.Resources.minactive;
+        static readonly Bitmap normalhover = usblonstp.Properties.Resources.normalhover;
+        static readonly Bitmap maxhover = usblonstp.Properties.Resources.maxhover;
+        static readonly Bitmap normalactive = usblonstp.Properties.Resources.normalactive;
+        static readonly Bitmap maxactive = usblonstp.Properties.Resources.maxactive;
+        static readonly Bitmap closehover = usblonstp.Properties.Resources.closehover;
+        static readonly Bitmap closeactive = usblonstp.Properties.Resources.closeactive;
+
         public static void AddShieldToButton(Button btn)
         {
             btn.FlatStyle = FlatStyle.System;
@@ -152,6 +170,7 @@ namespace uicomp
 
             this.dpiX = ((float)g.DpiX) / ((float)DPI_NORMAL);
             this.dpiY = ((float)g.DpiY) / ((float)DPI_NORMAL);
+            g.Dispose();
 
             // Adds room for the painted frame. OnPaint fills content from (8,31) and stops 8 px
             // short of the right and bottom edges.
@@ -238,8 +257,10 @@ namespace uicomp
             // the end.
             Bitmap bm = new Bitmap(this.Width, this.Height);
             Graphics g = Graphics.FromImage(bm);
-            Pen borderpen = new Pen(new SolidBrush(Color.FromArgb(101, 101, 101)));
+            Pen borderpen = new Pen(Color.FromArgb(101, 101, 101));
             SolidBrush aerocolor = new SolidBrush(ControlPaint.LightLight(Win8Form.AeroColor));
+            SolidBrush backcolor = new SolidBrush(this.BackColor);
+            SolidBrush inactivecolor = new SolidBrush(Color.FromArgb(237, 237, 237));
 
             // The designer always shows the active colours.
             if (this == Form.ActiveForm || this.DesignMode)
@@ -250,24 +271,24 @@ namespace uicomp
                 {
                     if (this.MinimizeBox && this.MaximizeBox)
                     {
-                        g.DrawImage(usblonstp.Properties.Resources.acontrols, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY);
+                        g.DrawImage(acontrols, this.Width - acontrols.Width * dpiX, 0 * dpiY);
                     }
                     else if (!this.MinimizeBox && this.MaximizeBox)
                     {
-                        g.DrawImage(usblonstp.Properties.Resources.acontrolsmini, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY);
+                        g.DrawImage(acontrolsmini, this.Width - acontrols.Width * dpiX, 0 * dpiY);
                     }
                     else if (!this.MaximizeBox && this.MinimizeBox) 
                     {
-                        g.DrawImage(usblonstp.Properties.Resources.acontrolmaxi, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY);
+                        g.DrawImage(acontrolmaxi, this.Width - acontrols.Width * dpiX, 0 * dpiY);
                     }
                     else 
                     {
                         // With neither minimise nor maximise, the full strip is drawn and its
                         // leading 57x22 (the minimise and maximise slots) painted over, leaving
                         // only close.
-                        g.DrawImage(usblonstp.Properties.Resources.acontrols, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY);
-                        g.FillRectangle(new SolidBrush(this.BackColor),this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY, 57 * dpiX, 22 * dpiY);
-                        g.FillRectangle(aerocolor, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY, 57 * dpiX, 22 * dpiY);
+                        g.DrawImage(acontrols, this.Width - acontrols.Width * dpiX, 0 * dpiY);
+                        g.FillRectangle(backcolor,this.Width - acontrols.Width * dpiX, 0 * dpiY, 57 * dpiX, 22 * dpiY);
+                        g.FillRectangle(aerocolor, this.Width - acontrols.Width * dpiX, 0 * dpiY, 57 * dpiX, 22 * dpiY);
                     }                
                 }
 
@@ -275,32 +296,32 @@ namespace uicomp
                 {
                     // When maximised, the maximise glyph 32 px into the strip is covered and
                     // replaced by the restore glyph.
-                    g.FillRectangle(aerocolor, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX + 32, 1, 24 * dpiX, 19 * dpiY);
-                    g.DrawImage(usblonstp.Properties.Resources.anormal, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX + 32, 1 * dpiY);
+                    g.FillRectangle(aerocolor, this.Width - acontrols.Width * dpiX + 32, 1, 24 * dpiX, 19 * dpiY);
+                    g.DrawImage(anormal, this.Width - acontrols.Width * dpiX + 32, 1 * dpiY);
                 }
             }
             else
             {
-                g.FillRectangle(new SolidBrush(Color.FromArgb(237, 237, 237)), 0, 0, this.Width, this.Height);
+                g.FillRectangle(inactivecolor, 0, 0, this.Width, this.Height);
 
                 if (this.ControlBox)
                 {
                     if (this.MinimizeBox && this.MaximizeBox)
                     {
-                        g.DrawImage(usblonstp.Properties.Resources.icontrols, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY);
+                        g.DrawImage(icontrols, this.Width - acontrols.Width * dpiX, 0 * dpiY);
                     }
                     else if (!this.MinimizeBox && this.MaximizeBox)
                     {
-                        g.DrawImage(usblonstp.Properties.Resources.icontrolsmini, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY);
+                        g.DrawImage(icontrolsmini, this.Width - acontrols.Width * dpiX, 0 * dpiY);
                     }
                     else if (!this.MaximizeBox && this.MinimizeBox)
                     {
-                        g.DrawImage(usblonstp.Properties.Resources.icontrolsmaxi, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY);
+                        g.DrawImage(icontrolsmaxi, this.Width - acontrols.Width * dpiX, 0 * dpiY);
                     }
                     else
                     {
-                        g.DrawImage(usblonstp.Properties.Resources.icontrols, this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY);
-                        g.FillRectangle(new SolidBrush(Color.FromArgb(237, 237, 237)), this.Width - usblonstp.Properties.Resources.acontrols.Width * dpiX, 0 * dpiY, 57 * dpiX, 22 * dpiY);
+                        g.DrawImage(icontrols, this.Width - acontrols.Width * dpiX, 0 * dpiY);
+                        g.FillRectangle(inactivecolor, this.Width - acontrols.Width * dpiX, 0 * dpiY, 57 * dpiX, 22 * dpiY);
                     }
                 }
             }
@@ -309,41 +330,41 @@ namespace uicomp
             // and close. These line up with the modX ranges in the mouse handlers.
             if (this.controlState == ControlState.MinHover)
             {
-                g.DrawImage(usblonstp.Properties.Resources.minhover, this.Width - (usblonstp.Properties.Resources.acontrols.Width - 5) * dpiX, 1);
+                g.DrawImage(minhover, this.Width - (acontrols.Width - 5) * dpiX, 1);
             }
             else if (this.controlState == ControlState.MinActive)
             {
-                g.DrawImage(usblonstp.Properties.Resources.minactive, this.Width - (usblonstp.Properties.Resources.acontrols.Width - 5) * dpiX, 1);
+                g.DrawImage(minactive, this.Width - (acontrols.Width - 5) * dpiX, 1);
             }
             else if (this.controlState == ControlState.MaxHover)
             {
                 if(this.WindowState == FormWindowState.Maximized)
                 {
-                    g.DrawImage(usblonstp.Properties.Resources.normalhover, this.Width - (usblonstp.Properties.Resources.acontrols.Width - 32) * dpiX, 1);
+                    g.DrawImage(normalhover, this.Width - (acontrols.Width - 32) * dpiX, 1);
                 }
                 else
                 {
-                    g.DrawImage(usblonstp.Properties.Resources.maxhover, this.Width - (usblonstp.Properties.Resources.acontrols.Width - 32) * dpiX, 1);
+                    g.DrawImage(maxhover, this.Width - (acontrols.Width - 32) * dpiX, 1);
                 }
             }
             else if (this.controlState == ControlState.MaxActive)
             {
                 if(this.WindowState == FormWindowState.Maximized)
                 {
-                    g.DrawImage(usblonstp.Properties.Resources.normalactive, this.Width - (usblonstp.Properties.Resources.acontrols.Width - 32) * dpiX, 1);
+                    g.DrawImage(normalactive, this.Width - (acontrols.Width - 32) * dpiX, 1);
                 }
                 else
                 {
-                    g.DrawImage(usblonstp.Properties.Resources.maxactive, this.Width - (usblonstp.Properties.Resources.acontrols.Width - 32) * dpiX, 1);
+                    g.DrawImage(maxactive, this.Width - (acontrols.Width - 32) * dpiX, 1);
                 }
             }
             else if (this.controlState == ControlState.CloseHover)
             {
-                g.DrawImage(usblonstp.Properties.Resources.closehover, this.Width - (usblonstp.Properties.Resources.acontrols.Width - 32 - 26) * dpiX, 1);
+                g.DrawImage(closehover, this.Width - (acontrols.Width - 32 - 26) * dpiX, 1);
             }
             else if (this.controlState == ControlState.CloseActive)
             {
-                g.DrawImage(usblonstp.Properties.Resources.closeactive, this.Width - (usblonstp.Properties.Resources.acontrols.Width - 32 - 26) * dpiX, 1);
+                g.DrawImage(closeactive, this.Width - (acontrols.Width - 32 - 26) * dpiX, 1);
             }
 
             // Title font size scales with dpiX only.
@@ -351,18 +372,20 @@ namespace uicomp
 
             if (this == Form.ActiveForm || this.DesignMode)
             {
-                Pen p = new Pen(new SolidBrush(Color.FromArgb(50, 101, 101, 101)));
+                Pen p = new Pen(Color.FromArgb(50, 101, 101, 101));
                 g.DrawLine(p, 1 * dpiX, 1 * dpiY, this.Width * dpiX, 1 * dpiY);
                 g.DrawLine(p, 1 * dpiX, 1 * dpiY, 1 * dpiX, (this.Height - 1 * dpiY));
                 g.DrawLine(p, 1 * dpiX, (this.Height - 2 * dpiY), this.Width - 1 * dpiX, (this.Height - 2 * dpiY));
                 g.DrawLine(p, (this.Width - 2 * dpiX), (this.Height - 2 * dpiY), (this.Width - 2 * dpiX), 1 * dpiY);
+                p.Dispose();
             }
             
-            Pen pp = new Pen(new SolidBrush(Color.FromArgb(50, 101, 101, 101)));
+            Pen pp = new Pen(Color.FromArgb(50, 101, 101, 101));
             g.DrawLine(pp, 7 * dpiX, 30 * dpiY, this.Width - 8 * dpiX, 30 * dpiY);
             g.DrawLine(pp, 7 * dpiX, 30 * dpiY, 7 * dpiX, (this.Height - 8 * dpiY));
             g.DrawLine(pp, 7 * dpiX, (this.Height - 8 * dpiY), this.Width - 8 * dpiX, (this.Height - 8 * dpiY));
             g.DrawLine(pp, (this.Width - 8 * dpiX), (this.Height - 8 * dpiY), (this.Width - 8 * dpiX), 30 * dpiY);
+            pp.Dispose();
 
             g.DrawLine(borderpen, 0, 0, this.Width, 0);
             g.DrawLine(borderpen, 0, 0, 0, this.Height);
@@ -371,7 +394,9 @@ namespace uicomp
 
             if (this.ShowIcon)
             {
-                g.DrawIcon(new Icon(this.Icon,new Size(16,16)), new Rectangle(((int)(8 * dpiX)), ((int)(8 * dpiY)), ((int)(16 * dpiX)), ((int)(16 * dpiY))));
+                Icon icon = new Icon(this.Icon,new Size(16,16));
+                g.DrawIcon(icon, new Rectangle(((int)(8 * dpiX)), ((int)(8 * dpiY)), ((int)(16 * dpiX)), ((int)(16 * dpiY))));
+                icon.Dispose();
             }
 
             // Centres the title by starting it half its measured width left of the form's middle,
@@ -380,8 +405,15 @@ namespace uicomp
             g.DrawString(this.Text, titlefont, Brushes.Black, new PointF(this.Width / 2f - g.MeasureString(this.Text, titlefont, (int)(200 * dpiY), StringFormat.GenericDefault).Width*0.5f, 5 * dpiY));
             // The content fill comes last, so it covers anything drawn above inside the frame.
             // Child controls paint over it.
-            g.FillRectangle(new SolidBrush(this.BackColor),8 * dpiX, 31 * dpiY, this.Width - 16 * dpiX, this.Height - 39 * dpiY);
+            g.FillRectangle(backcolor,8 * dpiX, 31 * dpiY, this.Width - 16 * dpiX, this.Height - 39 * dpiY);
             e.Graphics.DrawImage(bm, 0, 0);
+            titlefont.Dispose();
+            inactivecolor.Dispose();
+            backcolor.Dispose();
+            aerocolor.Dispose();
+            borderpen.Dispose();
+            g.Dispose();
+            bm.Dispose();
         }
 
         protected override void OnDoubleClick(EventArgs e)
@@ -392,12 +424,14 @@ namespace uicomp
             // and only when MaximizeBox is set.
             if (this.PointToClient(Control.MousePosition).Y <= 30 * dpiY)
             {
-                if (this.PointToClient(Control.MousePosition).X < this.Width - (usblonstp.Properties.Resources.acontrols.Width - 4) * dpiX)
+                if (this.PointToClient(Control.MousePosition).X < this.Width - (acontrols.Width - 4) * dpiX)
                 {
                     if(this.MaximizeBox)
                     {
                         if (this.WindowState == FormWindowState.Normal)
                         {
+                            // The same cap as the maximise button's.
+                            this.MaximumSize = Screen.PrimaryScreen.WorkingArea.Size;
                             this.WindowState = FormWindowState.Maximized;
                         }
                         else
@@ -411,8 +445,11 @@ namespace uicomp
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            // A press outside the title strip leaves the state None and moveForm unchanged.
+            base.OnMouseDown(e);
+
+            // A press outside the title strip leaves the state None and starts no drag.
             this.controlState = ControlState.None;
+            this.moveForm = false;
 
             if (e.Y <= 30 * dpiY)
             {
@@ -420,7 +457,7 @@ namespace uicomp
                 // modX is measured from the minimise button, 5 px into the strip. With dpiX 1 and
                 // a 100 px strip on a 400 px form, modX is 0 at x=305. Ranges 0-27, 28-53 and
                 // 54-98 select minimise, maximise and close.
-                int modX = e.X - (int)(this.Width - (usblonstp.Properties.Resources.acontrols.Width - 5) * dpiX);
+                int modX = e.X - (int)(this.Width - (acontrols.Width - 5) * dpiX);
 
                 if (this.ControlBox)
                 {
@@ -476,7 +513,7 @@ namespace uicomp
                 if (e.Button == MouseButtons.Left)
                 {
                     this.mouse_offset = new Point(-e.X, -e.Y);
-                    int modX = e.X - (int)(this.Width - (usblonstp.Properties.Resources.acontrols.Width - 5) * dpiX);
+                    int modX = e.X - (int)(this.Width - (acontrols.Width - 5) * dpiX);
 
                     if (this.ControlBox)
                     {
@@ -555,7 +592,7 @@ namespace uicomp
             this.controlState = ControlState.None;
             if (e.Y <= 30 * dpiY)
             {
-                int modX = e.X - (int)(this.Width - (usblonstp.Properties.Resources.acontrols.Width - 5) * dpiX);
+                int modX = e.X - (int)(this.Width - (acontrols.Width - 5) * dpiX);
 
                 if (this.ControlBox)
                 {
