@@ -24,8 +24,8 @@ namespace uicomp
             // kept for the control's life: 144 DPI gives 1.5.
             Graphics g = this.CreateGraphics();
 
-            this.dpiX = ((float)g.DpiX) / ((float)DPI_NORMAL);
-            this.dpiY = ((float)g.DpiY) / ((float)DPI_NORMAL);
+            this.dpiX = g.DpiX / DPI_NORMAL;
+            this.dpiY = g.DpiY / DPI_NORMAL;
             g.Dispose();
         }
 

@@ -31,8 +31,8 @@ namespace uicomp
 
             Graphics g = this.CreateGraphics();
 
-            this.dpiX = ((float)g.DpiX) / ((float)DPI_NORMAL);
-            this.dpiY = ((float)g.DpiY) / ((float)DPI_NORMAL);
+            this.dpiX = g.DpiX / DPI_NORMAL;
+            this.dpiY = g.DpiY / DPI_NORMAL;
             g.Dispose();
         }
 

@@ -168,8 +168,8 @@ namespace uicomp
             // changes are not picked up.
             Graphics g = this.CreateGraphics();
 
-            this.dpiX = ((float)g.DpiX) / ((float)DPI_NORMAL);
-            this.dpiY = ((float)g.DpiY) / ((float)DPI_NORMAL);
+            this.dpiX = g.DpiX / DPI_NORMAL;
+            this.dpiY = g.DpiY / DPI_NORMAL;
             g.Dispose();
 
             // Adds room for the painted frame. OnPaint fills content from (8,31) and stops 8 px

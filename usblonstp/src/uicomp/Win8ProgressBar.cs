@@ -32,8 +32,8 @@ namespace uicomp
             // Filled width = Width * (Value - Minimum) / (Maximum - Minimum). With Minimum 0,
             // Maximum 200, Value 50 and Width 120, the fill is 30 px. The pbar image is stretched
             // over the same span.
-            e.Graphics.FillRectangle(fill, 1, 1, (int)(this.Width * (((double)this.Value - (double)this.Minimum) / ((double)this.Maximum - (double)this.Minimum))), this.Height - 2);
-            e.Graphics.DrawImage(pbar, 1, 1, (int)(this.Width * (((double)this.Value - (double)this.Minimum) / ((double)this.Maximum - (double)this.Minimum))),this.Height-2);
+            e.Graphics.FillRectangle(fill, 1, 1, (int)(this.Width * (((double)this.Value - this.Minimum) / (this.Maximum - this.Minimum))), this.Height - 2);
+            e.Graphics.DrawImage(pbar, 1, 1, (int)(this.Width * (((double)this.Value - this.Minimum) / (this.Maximum - this.Minimum))),this.Height-2);
             fill.Dispose();
             border.Dispose();
             background.Dispose();
