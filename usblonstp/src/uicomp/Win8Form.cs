@@ -160,8 +160,8 @@ namespace uicomp
             this.SetStyle(ControlStyles.UserPaint, true);
             // Frame colours depend on whether this is the active form, so focus changes must
             // repaint.
-            this.Activated += new EventHandler(Form1_Activated);
-            this.Deactivate += new EventHandler(Form1_Deactivate);
+            this.Activated += new EventHandler(Win8Form_Activated);
+            this.Deactivate += new EventHandler(Win8Form_Deactivate);
             this.FormBorderStyle = FormBorderStyle.None;
 
             // DPI is stored as a ratio to 96: 120 DPI gives 1.25. It is read once, so later DPI
@@ -211,12 +211,12 @@ namespace uicomp
             }
         }
 
-        private void Form1_Deactivate(object sender, EventArgs e)
+        private void Win8Form_Deactivate(object sender, EventArgs e)
         {
             this.Invalidate();
         }
 
-        private void Form1_Activated(object sender, EventArgs e)
+        private void Win8Form_Activated(object sender, EventArgs e)
         {
             this.Invalidate();
         }
