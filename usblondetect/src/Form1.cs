@@ -132,7 +132,7 @@ namespace usblondetect
         {
             StringBuilder the_ALLUSERSPROFILE = new StringBuilder(1000);
             ExpandEnvironmentStrings("%ALLUSERSPROFILE%", the_ALLUSERSPROFILE, 1000);
-            File.Create(the_ALLUSERSPROFILE.ToString() + "\\USBLogon\\logoff").Close(); ;
+            File.Create(the_ALLUSERSPROFILE.ToString() + "\\USBLogon\\logoff").Close();
         }
 
         void detector_RemovableDeviceEventRequested(object sender, EventArgs e)
@@ -162,13 +162,13 @@ namespace usblondetect
                                     break;
                                 case 3:
                                     CreateHintFile();
-                                    ManagementClass ManagementClass = new ManagementClass("Win32_OperatingSystem");
-                                    ManagementClass.Get();
-                                    ManagementClass.Scope.Options.EnablePrivileges = true;
-                                    ManagementBaseObject inputParameters = ManagementClass.GetMethodParameters("Win32Shutdown");
+                                    ManagementClass managementClass = new ManagementClass("Win32_OperatingSystem");
+                                    managementClass.Get();
+                                    managementClass.Scope.Options.EnablePrivileges = true;
+                                    ManagementBaseObject inputParameters = managementClass.GetMethodParameters("Win32Shutdown");
                                     inputParameters["Flags"] = "1";
                                     inputParameters["Reserved"] = "0";
-                                    foreach (ManagementObject managementObject in ManagementClass.GetInstances())
+                                    foreach (ManagementObject managementObject in managementClass.GetInstances())
                                     {
                                         managementObject.InvokeMethod("Win32Shutdown", inputParameters, null);
                                     }
